@@ -258,7 +258,7 @@ public class BasePopUp : MonoBehaviour
                             {
                                 tex = www.textureNonReadable;
                             }
-                            tex.wrapMode = asset.warpMode == BasePageManager.AssetWarp.Clamp ? TextureWrapMode.Clamp : TextureWrapMode.Repeat;
+                            tex.wrapMode = asset.warpMode == BasePageManager.TextureWapMode.Clamp ? TextureWrapMode.Clamp : TextureWrapMode.Repeat;
                             tex.filterMode = FilterMode.Bilinear;
                             loadedTexture2D[asset.path] = tex;
                             if (asset.type == BasePageManager.AssetType.Sprite)

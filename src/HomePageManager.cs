@@ -114,7 +114,7 @@ public class HomePageManager : GamePageManager
     {
         // Escape is ignored while the loading overlay is showing, and only one quit prompt can
         // exist at a time.
-        if (Loading.current == null && Input.GetKeyDown(KeyCode.Escape))
+        if (Loading3.Instance == null && Input.GetKeyDown(KeyCode.Escape))
         {
             if (ConfirmPopUpController.instance == null)
             {

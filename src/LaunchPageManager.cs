@@ -31,14 +31,12 @@ public class LaunchPageManager : MonoBehaviour
         Application.targetFrameRate = 60;
         Input.multiTouchEnabled = false;
 
-        // The iOS ids are the default, and Init runs with them; on Android the ids are replaced
-        // afterwards and Init is not called again.
+        // The iOS ids are the default; on Android they are replaced below, before Init hands
+        // them to the store.
         UnlockManager.full_version = ios_full_version.Trim();
         UnlockManager.all_content = ios_all_content.Trim();
         UnlockManager.all_level = ios_all_level.Trim();
         UnlockManager.no_ads = ios_no_ads.Trim();
-
-        UnlockManager.instance.Init();
 
         if(Application.platform == RuntimePlatform.Android)
         {
@@ -60,6 +58,8 @@ public class LaunchPageManager : MonoBehaviour
                 UnlockManager.no_ads = amazon_no_ads.Trim();
             }
         }
+
+        UnlockManager.instance.Init();
 
         yield return new WaitForSeconds(0.12f);
 

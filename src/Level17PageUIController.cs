@@ -158,9 +158,8 @@ public class Level17PageUIController : MonoBehaviour {
     public IEnumerator StartClean() {
         yield return new WaitForSeconds(0.1f);
         if (!Level17PageManager.Instance.STEP_1) {
-            // The broom only slides in with a hint here; its drag state is not changed, unlike the
-            // duster below.
             besom.DOLocalMoveX(-77, 1f).OnComplete(() => {
+                besom.GetComponent<UGUIDrag>().enabled = true;
                 ShowHandTip(besom);
             });
         }

@@ -4,7 +4,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using System.Collections;
 using System.Collections.Generic;
-using ThinkingAnalytics;
 using DG.Tweening;
 
 /// <summary>

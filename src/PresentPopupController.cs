@@ -113,7 +113,8 @@ public class PresentPopupController : BasePopUp
         // caller moves on by itself.
         if (autoMap)
         {
-            Loading.Create("MapPage");
+            UnlockManager.loadingScenes = "MapPage";
+            UnityEngine.SceneManagement.SceneManager.LoadScene("LoadingPage");
         }
     }
 }

@@ -1,0 +1,6 @@
+/// <summary>
+/// A tool that wipes marks off.
+/// </summary>
+public class ScribbleCleanTool : BaseTool
+{
+}
