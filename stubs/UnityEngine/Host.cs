@@ -244,7 +244,8 @@ namespace UnityEngine
         /// <summary>
         /// Builds an object for a component type as the editor would: every serialized reference
         /// it names that is still empty gets a child named after its field, in turn built the same
-        /// way. setup runs before Awake, where a scene's own wiring would be.
+        /// way, but for references to a game script that others derive from. setup runs before
+        /// Awake, where a scene's own wiring would be.
         /// </summary>
         public static T Build<T>(Action<T> setup = null, string name = null) where T : Component
         {
@@ -274,7 +275,7 @@ namespace UnityEngine
                 else if (type == typeof(Collider2D))
                     type = typeof(BoxCollider2D);
                 bool isGo = type == typeof(GameObject);
-                if ((!isGo && !typeof(Component).IsAssignableFrom(type)) || type.IsAbstract || path.Contains(type) || (f.GetValue(comp) as Object))
+                if ((!isGo && !typeof(Component).IsAssignableFrom(type)) || type.IsAbstract || IsGameBaseClass(type) || path.Contains(type) || (f.GetValue(comp) as Object))
                     continue;
                 GameObject child = new GameObject(f.Name);
                 child.transform.SetParent(comp.transform, false);
@@ -291,6 +292,15 @@ namespace UnityEngine
                 BuildReferences(made, path);
                 path.Remove(type);
             }
+        }
+
+        /// <summary>
+        /// A game script that others derive from: the editor can't tell which one a reference
+        /// to it wants, so it stays empty.
+        /// </summary>
+        static bool IsGameBaseClass(Type type)
+        {
+            return type.Assembly != typeof(Host).Assembly && type.Assembly.GetTypes().Any(t => t.IsSubclassOf(type));
         }
 
         /// <summary>Registers a prefab that Resources.Load serves under the name.</summary>
