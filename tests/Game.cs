@@ -32,9 +32,52 @@ static class Game
         Host.RegisterPrefab("RateUsPopUp", () => Host.Build<RateUsPopUp>().gameObject);
         Host.RegisterPrefab("ConfirmPopUp", () => Host.Build<ConfirmPopUpController>().gameObject);
         Host.RegisterPrefab("MiniIapPopup", () => Host.Build<IapPopUp>().gameObject);
+        Host.RegisterPrefab("Phone", () => Host.Build<PhoneController>(Phone).gameObject);
         canvas = new GameObject("Canvas") { tag = "Canvas" }.transform;
         new GameObject("Middle_Anchor").transform.SetParent(canvas);
         new GameObject("Middle_Anchor2").transform.SetParent(canvas);
+    }
+
+    /// <summary>Input blockers up now.</summary>
+    public static int Blocks => ((IList)typeof(BlockLayer).GetField("blocks", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Count;
+
+    /// <summary>Makes the object a draggable tool, its drag off until the level turns it on.</summary>
+    public static CollisionTriggerTool Tool(Component c, Transform dragTarget = null)
+    {
+        UGUIDrag drag = c.gameObject.AddComponent<UGUIDrag>();
+        drag.enabled = false;
+        drag.dragTarget = dragTarget;
+        CollisionTriggerTool tool = c.gameObject.AddComponent<CollisionTriggerTool>();
+        tool.drager = drag;
+        tool.trigger = c.gameObject.AddComponent<BoxCollider2D>();
+        tool.trigger.size = new Vector2(50, 50);
+        Child<RectTransform>(c, "Arrow").gameObject.SetActive(false);
+        return tool;
+    }
+
+    /// <summary>The phone popup: the phone is dragged onto its target 300 to the right.</summary>
+    static void Phone(PhoneController p)
+    {
+        p.preLoadTextures = new[] { Sprite("bg/phonebg.png"), Sprite("bg/facetimeframe.png") };
+        foreach (string name in new[] { "aaron", "delia", "phoebe", "lisa" })
+            Child<RectTransform>(p.phoneto, name);
+        Child<RectTransform>(p.phone, "Image");
+        Child<RectTransform>(p.phone, "Image1");
+        p.phoneto.localPosition = new Vector3(300, 0, 0);
+        CollisionTriggerTool tool = Tool(p.phone);
+        tool.targets = new Collider2D[] { p.phoneto.gameObject.AddComponent<BoxCollider2D>() };
+        tool.targets[0].GetComponent<BoxCollider2D>().size = new Vector2(100, 100);
+        tool.onHover.AddListener(p.OnHoverTool1);
+    }
+
+    /// <summary>Answers the phone as a player does: dragging it onto its target.</summary>
+    public static void AnswerPhone()
+    {
+        PhoneController phone = canvas.GetComponentInChildren<PhoneController>();
+        Host.BeginDrag(phone.phone.gameObject, Vector2.zero);
+        for (int x = 50; x <= 300; x += 50)
+            Host.DragTo(new Vector2(x, 0));
+        Host.EndDrag();
     }
 
     public static BasePageManager.Asset Sprite(string path)

@@ -207,7 +207,13 @@ namespace DG.Tweening
         internal override void Apply(float position)
         {
             if (position < m_position)
+            {
+                // A restart rewinds every tween already played to where it started.
+                for (int i = m_items.Count - 1; i >= 0; i--)
+                    if (m_items[i].tween != null && m_items[i].tween.m_started)
+                        m_items[i].tween.Apply(0);
                 m_position = -1;
+            }
             foreach (var item in m_items)
             {
                 if (item.callback != null)
