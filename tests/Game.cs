@@ -46,7 +46,8 @@ static class Game
     {
         UGUIDrag drag = c.gameObject.AddComponent<UGUIDrag>();
         drag.enabled = false;
-        drag.dragTarget = dragTarget;
+        if (dragTarget != null)
+            drag.dragTarget = dragTarget;
         CollisionTriggerTool tool = c.gameObject.AddComponent<CollisionTriggerTool>();
         tool.drager = drag;
         tool.trigger = c.gameObject.AddComponent<BoxCollider2D>();

@@ -276,8 +276,20 @@ namespace DG.Tweening
         internal static void Update(float dt)
         {
             foreach (Tween t in s_tweens.ToArray())
-                if (!t.Advance(dt))
+            {
+                bool alive;
+                try
+                {
+                    alive = t.Advance(dt);
+                }
+                catch (Exception e)
+                {
+                    UnityEngine.Debug.LogException(e);
+                    alive = false;
+                }
+                if (!alive)
                     s_tweens.Remove(t);
+            }
         }
 
         internal static void Clear()
