@@ -132,3 +132,12 @@ static class Game
         });
     }
 }
+
+/// <summary>A test fails when the game logged an error, as Unity's console would show it.</summary>
+public abstract class GameTest : System.IDisposable
+{
+    public void Dispose()
+    {
+        Xunit.Assert.Empty(Host.Errors);
+    }
+}

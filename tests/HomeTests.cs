@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class HomeTests
+public class HomeTests : GameTest
 {
     static HomePageManager Home()
     {

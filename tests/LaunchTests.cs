@@ -4,7 +4,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class LaunchTests
+public class LaunchTests : GameTest
 {
     static string s_loaded;
 

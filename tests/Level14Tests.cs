@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class Level14Tests
+public class Level14Tests : GameTest
 {
     static Level14PageManager Level14()
     {

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class Level17Tests
+public class Level17Tests : GameTest
 {
     static Level17PageManager Level17(bool lockedBook = false)
     {

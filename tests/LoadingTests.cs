@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class LoadingTests
+public class LoadingTests : GameTest
 {
     static string Scene => SceneManager.GetActiveScene().name;
 

@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class MapTests
+public class MapTests : GameTest
 {
     [Fact]
     public void MapShowsTheUnlockedLevelsTheirTicksAndTheCurrentOne()
