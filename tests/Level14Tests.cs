@@ -5,7 +5,7 @@ using Xunit;
 
 public class Level14Tests : GameTest
 {
-    static Level14PageManager Level14()
+    internal static Level14PageManager Level14()
     {
         return Host.Build<Level14PageManager>(page =>
         {

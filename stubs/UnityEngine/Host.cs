@@ -107,6 +107,12 @@ namespace UnityEngine
             return condition();
         }
 
+        /// <summary>Every live component of the type in the scene.</summary>
+        public static T[] Find<T>()
+        {
+            return LiveObjects().SelectMany(o => o.GetComponents<T>()).ToArray();
+        }
+
         /// <summary>Drops every object, tween, prefab, saved preference and setting.</summary>
         public static void Reset()
         {
