@@ -29,7 +29,7 @@ static class Game
         Host.RegisterPrefab("BlockLayer2", () => Host.Build<BlockLayer>().gameObject);
         Host.RegisterPrefab("Loading2", () => Host.Build<Loading2>().gameObject);
         Host.RegisterPrefab("Loading3", () => Host.Build<Loading3>().gameObject);
-        Host.RegisterPrefab("RateUsPopUp", () => Host.Build<RateUsPopUp>().gameObject);
+        Host.RegisterPrefab("RateUsPopUp", () => Host.Build<RateUsPopUp>(r => r.preLoadTextures = new[] { "RateBg", "BtnRate", "BtnNotNow", "BtnWhy", "RateText1", "RateText2" }.Select(n => Sprite("comm/rate/" + n + ".png")).ToArray()).gameObject);
         Host.RegisterPrefab("ConfirmPopUp", () => Host.Build<ConfirmPopUpController>().gameObject);
         Host.RegisterPrefab("MiniIapPopup", () => Host.Build<IapPopUp>().gameObject);
         Host.RegisterPrefab("Phone", () => Host.Build<PhoneController>(Phone).gameObject);
@@ -111,10 +111,11 @@ static class Game
     }
 
     /// <summary>The map scene: six levels in a list, each with its tick.</summary>
-    public static MapPageManager Map()
+    public static MapPageManager Map(string unlockId = "")
     {
         return Host.Build<MapPageManager>(page =>
         {
+            page.unlockId = unlockId;
             page.preLoadTextures = new[] { Sprite("bg/mapbg.png"), Sprite("bg/listbg.png") };
             MapUIController ui = page.uiController;
             ui.lv = new Image[6];
