@@ -151,13 +151,11 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Rect textureRect => rect;
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
         public bool packed => false;
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+            return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
         }
     }
 
@@ -249,7 +247,6 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             if (!url.StartsWith("file://"))
                 error = "Cannot connect to destination host";
             else
@@ -262,13 +259,9 @@ namespace UnityEngine
             }
         }
 
-        public string url { get; }
-
         public string error { get; }
 
         public bool isDone => true;
-
-        public byte[] bytes => m_bytes ?? new byte[0];
 
         public override bool keepWaiting => !isDone;
 

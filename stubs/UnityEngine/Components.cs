@@ -32,14 +32,11 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Plays no animation: the stand-in has no clips.</summary>
     public class Animator : Behaviour
     {
-        /// <summary>The state last asked for with Play.</summary>
-        public string currentState { get; private set; } = "";
-
         public void Play(string stateName)
         {
-            currentState = stateName;
         }
     }
 
@@ -95,13 +92,6 @@ namespace UnityEngine
             float unit = 2f * orthographicSize / Screen.height;
             Vector3 c = transform.position;
             return new Vector3(c.x + (p.x - Screen.width / 2f) * unit, c.y + (p.y - Screen.height / 2f) * unit, c.z + p.z);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 p)
-        {
-            float unit = 2f * orthographicSize / Screen.height;
-            Vector3 c = transform.position;
-            return new Vector3((p.x - c.x) / unit + Screen.width / 2f, (p.y - c.y) / unit + Screen.height / 2f, p.z - c.z);
         }
     }
 

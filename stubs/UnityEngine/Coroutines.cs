@@ -45,8 +45,6 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
 
         public float progress => isDone ? 1f : 0.9f;
-
-        public bool allowSceneActivation = true;
     }
 
     public class ResourceRequest : AsyncOperation

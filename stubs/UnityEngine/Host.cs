@@ -39,8 +39,6 @@ namespace UnityEngine
 
         public static bool QuitRequested { get; internal set; }
 
-        public static int frameCount => s_frame;
-
         // ---- frame loop ----
 
         /// <summary>Runs one frame of dt seconds.</summary>

@@ -28,12 +28,6 @@ namespace UnityEngine
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return a + (b - a) * t;
-        }
-
         public override bool Equals(object o) => o is Vector2 v && x == v.x && y == v.y;
         public override int GetHashCode() => HashCode.Combine(x, y);
         public override string ToString() => "(" + x.ToString("F2") + ", " + y.ToString("F2") + ")";
@@ -85,8 +79,6 @@ namespace UnityEngine
 
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
         {
             return LerpUnclamped(a, b, Mathf.Clamp01(t));
@@ -122,8 +114,6 @@ namespace UnityEngine
         }
 
         public static Color white => new Color(1, 1, 1, 1);
-        public static Color black => new Color(0, 0, 0, 1);
-        public static Color clear => new Color(0, 0, 0, 0);
 
         public static Color LerpUnclamped(Color x, Color y, float t)
         {
@@ -187,36 +177,11 @@ namespace UnityEngine
         {
             return Clamp(value, 0f, 1f);
         }
-
-        public static float Lerp(float a, float b, float t)
-        {
-            return a + (b - a) * Clamp01(t);
-        }
-
-        public static float Abs(float f)
-        {
-            return Math.Abs(f);
-        }
-
-        public static float Min(float a, float b)
-        {
-            return Math.Min(a, b);
-        }
-
-        public static float Max(float a, float b)
-        {
-            return Math.Max(a, b);
-        }
     }
 
     public static class Random
     {
-        static System.Random s_random = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            s_random = new System.Random(seed);
-        }
+        static readonly System.Random s_random = new System.Random();
 
         /// <summary>An int from min up to, not including, max.</summary>
         public static int Range(int min, int max)

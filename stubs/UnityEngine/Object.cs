@@ -81,11 +81,6 @@ namespace UnityEngine
         {
             return (T)Host.Clone(original);
         }
-
-        public static Object Instantiate(Object original)
-        {
-            return Host.Clone(original);
-        }
     }
 
     public sealed class GameObject : Object
@@ -98,10 +93,6 @@ namespace UnityEngine
         public string tag = "Untagged";
 
         public Transform transform { get; }
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name)
         {
@@ -131,11 +122,6 @@ namespace UnityEngine
                 return;
             m_activeSelf = value;
             Host.RefreshActive(this);
-        }
-
-        public bool CompareTag(string t)
-        {
-            return tag == t;
         }
 
         public T AddComponent<T>() where T : Component
@@ -257,11 +243,6 @@ namespace UnityEngine
             set { m_gameObject.tag = value; }
         }
 
-        public bool CompareTag(string t)
-        {
-            return m_gameObject.tag == t;
-        }
-
         public T GetComponent<T>()
         {
             return m_gameObject.GetComponent<T>();
@@ -324,11 +305,6 @@ namespace UnityEngine
             return Host.StartCoroutine(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            routine?.Stop();
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in m_coroutines.ToArray())
@@ -364,12 +340,6 @@ namespace UnityEngine
         Vector3 m_localScale = Vector3.one;
 
         public Vector3 localEulerAngles { get; set; }
-
-        public Vector3 eulerAngles
-        {
-            get { return m_parent == null ? localEulerAngles : m_parent.eulerAngles + localEulerAngles; }
-            set { localEulerAngles = m_parent == null ? value : value - m_parent.eulerAngles; }
-        }
 
         public Vector3 localPosition
         {
@@ -453,22 +423,12 @@ namespace UnityEngine
             SetSiblingIndex(int.MaxValue);
         }
 
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
         public void SetSiblingIndex(int index)
         {
             if (m_parent == null)
                 return;
             m_parent.m_children.Remove(this);
             m_parent.m_children.Insert(Math.Max(0, Math.Min(index, m_parent.m_children.Count)), this);
-        }
-
-        public int GetSiblingIndex()
-        {
-            return m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
         }
 
         public IEnumerator GetEnumerator()
@@ -485,14 +445,11 @@ namespace UnityEngine
         public Vector2 sizeDelta = new Vector2(100, 100);
         public Vector2 offsetMin;
         public Vector2 offsetMax;
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchoredPosition
         {
             get { return localPosition; }
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
-
-        public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
     }
 }

@@ -109,11 +109,6 @@ namespace UnityEngine
             Console.WriteLine(message);
         }
 
-        public static void LogWarning(object message)
-        {
-            Console.WriteLine("Warning: " + message);
-        }
-
         public static void LogError(object message)
         {
             Host.Errors.Add(message?.ToString());
@@ -167,21 +162,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value)
         {
             Values[key] = value.ToString(CultureInfo.InvariantCulture);
-        }
-
-        public static string GetString(string key, string defaultValue = "")
-        {
-            return Values.TryGetValue(key, out string v) ? v : defaultValue;
-        }
-
-        public static void SetString(string key, string value)
-        {
-            Values[key] = value;
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
         }
 
         public static void DeleteAll()
