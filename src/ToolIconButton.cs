@@ -24,6 +24,7 @@ public class ToolIconButton : MonoBehaviour, IPointerClickHandler
         Transform lockImg = transform.Find("lockImg");
         if (lockImg == null)
             return;
+        // Renamed at once, so the tool counts as unlocked while the lock goes away.
         lockImg.name = "unlocked";
         if (anim)
             lockImg.DOScale(0, 0.3f).SetEase(Ease.InBack).OnComplete(() => Destroy(lockImg.gameObject));

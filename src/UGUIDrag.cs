@@ -23,6 +23,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
     Vector3 m_home;
     Vector3 m_grab;
     bool m_dragging;
+    Tween m_back;
 
     public bool isDragging
     {
@@ -60,8 +61,10 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
     public void OnBeginDrag(PointerEventData eventData)
     {
-        dragTarget.DOKill();
-        m_home = dragTarget.position;
+        // Caught on its way back, the target still belongs where it came from.
+        if (m_back == null || !m_back.IsActive())
+            m_home = dragTarget.position;
+        m_back.Kill();
         m_grab = dragTarget.position - PointerWorld(eventData);
         m_dragging = true;
         onBeginDrag.Invoke();
@@ -84,7 +87,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
     public void BackPosition()
     {
-        dragTarget.DOMove(m_home, 0.3f).OnComplete(() =>
+        m_back = dragTarget.DOMove(m_home, 0.3f).OnComplete(() =>
         {
             if (OnTweenOverAction != null)
                 OnTweenOverAction(this);
