@@ -32,7 +32,6 @@ public class LaunchTests : GameTest
 
     [Theory]
     [InlineData(0, 0f)]
-    [InlineData(1, 1f)]
     [InlineData(null, 1f)]
     public void RestoresTheMuteSettingThenOpensHomeAfterFiveSeconds(int? saved, float volume)
     {

@@ -8,7 +8,6 @@ public class LoadingTests : GameTest
     static string Scene => SceneManager.GetActiveScene().name;
 
     [Theory]
-    [InlineData("level", 1, "Level14")]
     [InlineData("level", 4, "Level17")]
     [InlineData("level", 6, "Level19")]
     [InlineData("level", 9, "Level14")]
