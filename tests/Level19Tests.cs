@@ -112,14 +112,21 @@ public class Level19Tests : GameTest
         Assert.True(Tip(page.uiController.btnDisplay) && Tip(page.uiController.btnMainFrame) && Tip(page.uiController.btnKeyboard));
     }
 
-    [Fact]
-    public void MainFrameIsOpenedRewiredClosedAndGivenItsDisc()
+    /// <summary>The level started and its main frame popup shown.</summary>
+    static Level19PageManager OpenMainFrame()
     {
         Game.Reset();
         Level19PageManager page = Level19();
         Host.Run(2f);
         page.uiController.OnClickMainFrame();
         Host.Run(2.5f);
+        return page;
+    }
+
+    [Fact]
+    public void MainFrameIsOpenedRewiredClosedAndGivenItsDisc()
+    {
+        Level19PageManager page = OpenMainFrame();
         MainFrameController frame = Popup<MainFrameController>();
         CollisionTriggerTool driver = frame.container.Find("Tool1").GetComponent<CollisionTriggerTool>();
         Collider2D[] screws = Enumerable.Range(1, 4).Select(i => frame.container.Find("screw" + i).GetComponent<Collider2D>()).ToArray();
@@ -175,11 +182,7 @@ public class Level19Tests : GameTest
     [Fact]
     public void WiresStopTheirSparksAndClosingUnfinishedRelightsTheFrame()
     {
-        Game.Reset();
-        Level19PageManager page = Level19();
-        Host.Run(2f);
-        page.uiController.OnClickMainFrame();
-        Host.Run(2.5f);
+        Level19PageManager page = OpenMainFrame();
         MainFrameController frame = Popup<MainFrameController>();
         frame.OnButtonWire();
         Host.Run(2.5f);
