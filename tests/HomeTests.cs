@@ -6,7 +6,7 @@ using Xunit;
 
 public class HomeTests : GameTest
 {
-    static HomePageManager Home()
+    internal static HomePageManager Home()
     {
         return Host.Build<HomePageManager>(page =>
         {

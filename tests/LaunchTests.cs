@@ -7,11 +7,16 @@ using Xunit;
 public class LaunchTests : GameTest
 {
     static string s_loaded;
+    static HomePageManager s_home;
 
     static LaunchPageManager StartLaunch()
     {
         s_loaded = null;
-        SceneManager.sceneLoaded += (scene, mode) => s_loaded = scene.name;
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            s_loaded = scene.name;
+            s_home = HomeTests.Home();
+        };
         return Host.Build<LaunchPageManager>(launch =>
         {
             launch.bgVolume = 0.8f;
@@ -31,11 +36,12 @@ public class LaunchTests : GameTest
     }
 
     [Theory]
-    [InlineData(0, 0f)]
-    [InlineData(null, 1f)]
-    public void RestoresTheMuteSettingThenOpensHomeAfterFiveSeconds(int? saved, float volume)
+    [InlineData(0, 0f, RuntimePlatform.LinuxPlayer)]
+    [InlineData(null, 1f, RuntimePlatform.Android)]
+    public void RestoresTheMuteSettingThenOpensHomeAfterFiveSeconds(int? saved, float volume, RuntimePlatform platform)
     {
         Host.Reset();
+        Host.SetPlatform(platform);
         if (saved.HasValue)
             PlayerPrefs.SetInt("audio", saved.Value);
         AudioListener.volume = 0.5f;
@@ -48,6 +54,8 @@ public class LaunchTests : GameTest
         Assert.Null(s_loaded);
         Host.Run(0.2f);
         Assert.Equal("HomePage", s_loaded);
+        Host.Run(0.3f);
+        Assert.Same(BasePageManager.loadedSprite["bg/homebg.jpg"], s_home.bg.sprite);
     }
 
     [Theory]

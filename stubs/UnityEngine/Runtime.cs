@@ -47,7 +47,8 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; } = -1;
 
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        /// <summary>The copied StreamingAssets folder; on Android, as on the device, already a URL.</summary>
+        public static string streamingAssetsPath => (platform == RuntimePlatform.Android ? "file://" : "") + Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
         public static string persistentDataPath
         {
