@@ -70,6 +70,11 @@ public class Level17PageUIController : MonoBehaviour {
 
             }
         }
+
+        var bookBtn = book1.GetComponent<ToolIconButton>();
+        if (bookBtn && bookBtn.iapShopType == IapPopUp.IapShopType.Full_Decora) {
+            bookBtn.Unlock(true);
+        }
     }
 
     /// <summary>

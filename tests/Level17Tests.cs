@@ -28,7 +28,7 @@ public class Level17Tests : GameTest
             foreach (RectTransform book in new[] { ui.book1, ui.book2, ui.book3 })
                 Game.Tool(book, Game.Child<RectTransform>(ui.Cotainer, book.name + "Image")).doubleLock = book == ui.book1;
             if (lockedBook)
-                Game.Child<Image>(ui.book1, "lockImg");
+                Game.Child<Image>(ui.book1.gameObject.AddComponent<ToolIconButton>(), "lockImg");
             page.viewController.good.gameObject.SetActive(false);
             page.viewController.smirch = Enumerable.Range(0, 3).Select(i => Target<SpriteRenderer>(page.viewController, "smirch" + i)).ToArray();
         });
@@ -294,10 +294,10 @@ public class Level17Tests : GameTest
     }
 
     [Fact]
-    public void BuyingAllContentUnlocksThePianoAndViolinTools()
+    public void BuyingAllContentUnlocksThePianoAndViolinToolsAndTheFirstBook()
     {
         Game.Reset();
-        Level17PageUIController ui = Level17().uiController;
+        Level17PageUIController ui = Level17(true).uiController;
         Host.Run(0.5f);
         ui.OnClickPiano();
         ui.OnClickViolin();
@@ -308,5 +308,9 @@ public class Level17Tests : GameTest
 
         Assert.Null(Game.canvas.GetComponentInChildren<PianoController>().content.Find("tool/lockImg"));
         Assert.Null(Game.canvas.GetComponentInChildren<ViolinController>().content.Find("tool/lockImg"));
+        Assert.Null(ui.book1.Find("lockImg"));
+        ui.StartCoroutine(ui.ShowBookshelf());
+        Host.Run(2.1f);
+        Assert.True(ui.book1.GetComponent<UGUIDrag>().enabled);
     }
 }
