@@ -77,21 +77,23 @@ public class MainFrameController : BasePopUp
         {
             // The -67 x offset lines the screwdriver tip up with the screw before it turns; the
             // screw then slides a further 35 left as it comes out.
-            target.DOLocalMove(tool.currentCollider.transform.localPosition + new Vector3(-67f, 3f, 0), 0.5f).OnComplete(() =>
+            // The hovered screw is kept, as the screwdriver can reach another before the fade ends.
+            Transform slot = tool.currentCollider.transform;
+            target.DOLocalMove(slot.localPosition + new Vector3(-67f, 3f, 0), 0.5f).OnComplete(() =>
             {
                 target.DOLocalMove(target.localPosition + new Vector3(-35f, 0), 1f);
-                Transform screw = tool.currentCollider.transform.Find("Image");
+                Transform screw = slot.Find("Image");
                 AudioManager.Instance.PlaySoundEffect("Tool/dingzi");
                 screw.DOLocalMove(screw.localPosition + new Vector3(-35, 0), 1f).OnComplete(() =>
                 {
                     screw.GetComponent<Image>().DOFade(0, 0.5f).OnComplete(() =>
                     {
-                        tool.currentCollider.transform.gameObject.SetActive(false);
+                        slot.gameObject.SetActive(false);
                     });
                     tool.drager.BackPosition();
                     tool.SetDragEnable(true);
                     tool.enabled = true;
-                    Level19PageManager.Instance.quanpingsmallParticle.transform.position = tool.currentCollider.transform.position;
+                    Level19PageManager.Instance.quanpingsmallParticle.transform.position = slot.position;
                     Level19PageManager.Instance.quanpingsmallParticle.Play();
                     AudioManager.Instance.PlaySoundEffect("UI/shiny");
 

@@ -132,7 +132,8 @@ public class Level19Tests : GameTest
         Collider2D[] screws = Enumerable.Range(1, 4).Select(i => frame.container.Find("screw" + i).GetComponent<Collider2D>()).ToArray();
 
         foreach (Collider2D screw in screws)
-            Hover(driver, screw, frame.OnHoverScrew, 2.2f);
+            Hover(driver, screw, frame.OnHoverScrew, 1.6f);
+        Host.Run(0.6f);
         Assert.All(screws, s => Assert.False(s.gameObject.activeSelf));
         Assert.False(driver.gameObject.activeSelf);
         Assert.True(frame.ToolCover.drager.enabled);
