@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// A level's repair popup opened under "Middle_Anchor": Close leaves it, Complete marks the
-/// level's step done and, once the popup has closed, lets the level check what is left.
+/// level's step done; either way, once the popup has closed, the level checks what is left.
 /// </summary>
 public abstract class StepPopUp<T> : BasePopUp where T : StepPopUp<T>
 {
@@ -21,6 +21,7 @@ public abstract class StepPopUp<T> : BasePopUp where T : StepPopUp<T>
     public void OnBtnClose()
     {
         btnClose.enabled = false;
+        onCloseEvent.AddListener(CheckComplete);
         Close();
     }
 

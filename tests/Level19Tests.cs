@@ -201,11 +201,16 @@ public class Level19Tests : GameTest
     }
 
     [Fact]
-    public void DisplayAndKeyboardCompleteTheirStepsThenNextShows()
+    public void DisplayClosedUnfinishedGivesTheHintsBackThenDisplayAndKeyboardCompleteAndNextShows()
     {
         Game.Reset();
         Level19PageManager page = Level19();
         Host.Run(2f);
+        page.uiController.OnClickDisplay();
+        Host.Run(2.5f);
+        Popup<DisplayController>().OnBtnClose();
+        Host.Run(2f);
+        Assert.True(Tip(page.uiController.btnDisplay) && Tip(page.uiController.btnMainFrame) && Tip(page.uiController.btnKeyboard));
         page.STEP_1 = true;
         page.uiController.OnClickDisplay();
         Host.Run(2.5f);
