@@ -31,12 +31,13 @@ public class RateUsPopUp : BasePopUp
     }
 
     /// <summary>
-    /// The enabled check stops clicks from doing anything once the popup has been disabled.
+    /// The first tap disables the popup, so the enabled check ignores any later tap.
     /// </summary>
     public void OnClickRateUs()
     {
         if (enabled)
         {
+            enabled = false;
             // The rated flag is saved before the store prompt opens, so the popup counts as
             // answered even if the player leaves the prompt.
             UnlockManager.instance.SaveRateused();

@@ -115,10 +115,13 @@ public class SharedTests : GameTest
         Assert.True(rate.contain1.localScale == Vector3.zero && rate.contain2.localScale == Vector3.one);
 
         rate.OnClickRateUs();
+        Host.Run(0.2f);
+        rate.OnClickRateUs();
         Assert.True(UnlockManager.instance.GetRateused());
         Assert.Equal(1, PluginManager.Instance.internalSDk.rateUsCount);
         Host.Run(3f);
         Assert.True(rate == null);
+        Assert.Equal(0, Game.Blocks);
         UnlockManager.rateUsNum = 3;
         Game.Map();
         Host.Run(0.5f);
