@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// A page of the game: level steps, shared particles, background music, unlock events and the
-/// map and photo buttons. A page whose scene is locked shows the lock overlay.
+/// map, home, store and photo buttons. A page whose scene is locked shows the lock overlay.
 /// </summary>
 public class GamePageManager : BasePageManager
 {
@@ -44,6 +44,20 @@ public class GamePageManager : BasePageManager
     {
         UnlockManager.loadingScenes = "MapPage";
         SceneManager.LoadScene("LoadingPage");
+    }
+
+    public void OnClickHome()
+    {
+        UnlockManager.loadingScenes = "HomePage";
+        SceneManager.LoadScene("LoadingPage");
+    }
+
+    /// <summary>
+    /// Buys the full version in the store.
+    /// </summary>
+    public void OnClickStore()
+    {
+        UnlockManager.instance.Buy(UnlockManager.full_version);
     }
 
     public void OnClickPhoto()

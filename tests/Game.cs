@@ -130,6 +130,8 @@ static class Game
                 ui.yes[i].gameObject.SetActive(false);
             }
             ui.circle.gameObject.SetActive(false);
+            AddButton(ui.btnHome).onClick.AddListener(page.OnClickHome);
+            AddButton(ui.btnStore).onClick.AddListener(page.OnClickStore);
         });
     }
 }

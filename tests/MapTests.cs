@@ -64,6 +64,34 @@ public class MapTests : GameTest
         Assert.Equal("LoadingPage", SceneManager.GetActiveScene().name);
     }
 
+    [Fact]
+    public void HomeGoesThroughTheLoadingPage()
+    {
+        Game.Reset();
+        MapPageManager map = Game.Map();
+        Host.Run(0.5f);
+        Assert.True(Host.Click(map.uiController.btnHome.gameObject));
+        Host.Step();
+
+        Assert.Equal("HomePage", UnlockManager.loadingScenes);
+        Assert.Equal("LoadingPage", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void StoreSellsTheFullVersionOnlyOncePaid()
+    {
+        Game.Reset();
+        MapPageManager map = Game.Map();
+        Host.Run(0.5f);
+        Assert.True(Host.Click(map.uiController.btnStore.gameObject));
+        Assert.False(UnlockManager.instance.IsUnlocked(IapPopUp.IapShopType.Full_Level));
+
+        PluginManager.Instance.MarkPaid(UnlockManager.full_version);
+        Assert.True(Host.Click(map.uiController.btnStore.gameObject));
+        Assert.True(UnlockManager.instance.IsUnlocked(IapPopUp.IapShopType.Full_Level));
+        Assert.True(UnlockManager.instance.IsUnlocked(IapPopUp.IapShopType.Full_Decora));
+    }
+
     [Theory]
     [InlineData(0, false, false)]
     [InlineData(3, false, true)]

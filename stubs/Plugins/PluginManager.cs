@@ -43,11 +43,6 @@ public class PluginManager
         m_noAds = noAds;
     }
 
-    public bool IsPurchased(string productId)
-    {
-        return m_paid.Contains(productId);
-    }
-
     /// <summary>Answers whether the product is paid; the stand-in takes no payment.</summary>
     public void Purchase(string productId, Action<bool> onResult)
     {
