@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 
 /// <summary>
 /// A tool or item locked behind a purchase while it has its "lockImg" child; a click on it then
-/// opens the offer.
+/// opens the offer, whose video unlocks this tool.
 /// </summary>
 public class ToolIconButton : MonoBehaviour, IPointerClickHandler
 {
@@ -38,6 +38,10 @@ public class ToolIconButton : MonoBehaviour, IPointerClickHandler
     public void OnPointerClick(PointerEventData eventData)
     {
         if (transform.Find("lockImg") != null)
-            BasePopUp.Show<IapPopUp>("MiniIapPopup").shopType = iapShopType;
+        {
+            IapPopUp offer = BasePopUp.Show<IapPopUp>("MiniIapPopup");
+            offer.shopType = iapShopType;
+            offer.SetVideoUnlockCallback(name, () => Unlock(true));
+        }
     }
 }

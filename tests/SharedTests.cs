@@ -298,6 +298,23 @@ public class SharedTests : GameTest
         Assert.Null(again.uiController.fourthBar.Find("tool/lockImg"));
     }
 
+    [Fact]
+    public void LockedToolsVideoUnlocksThatTool()
+    {
+        Game.Reset();
+        Level14PageManager page = Level14Tests.Level14();
+        Host.Step();
+        ToolIconButton tool = page.uiController.fourthBar.GetComponentInChildren<ToolIconButton>();
+        Host.Click(tool.gameObject);
+        Game.canvas.GetComponentInChildren<IapPopUp>().OnClickVideo();
+        Host.Run(0.25f);
+
+        Assert.InRange(tool.transform.Find("unlocked").localScale.x, 0.01f, 0.99f);
+        Host.Run(2f);
+        Assert.Equal(0, tool.transform.childCount);
+        Assert.Null(Game.canvas.GetComponentInChildren<IapPopUp>());
+    }
+
     [Theory]
     [InlineData(false, true)]
     [InlineData(true, false)]
