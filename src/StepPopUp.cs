@@ -21,7 +21,6 @@ public abstract class StepPopUp<T> : BasePopUp where T : StepPopUp<T>
     public void OnBtnClose()
     {
         btnClose.enabled = false;
-        onCloseEvent.AddListener(CheckComplete);
         Close();
     }
 
@@ -40,8 +39,13 @@ public abstract class StepPopUp<T> : BasePopUp where T : StepPopUp<T>
         AudioManager.Instance.PlaySoundEffect("UI/theStarsFlash");
         yield return new WaitForSeconds(1.5f);
         BlockLayer.Remove();
-        onCloseEvent.AddListener(CheckComplete);
         Close();
+    }
+
+    protected override void OnClose()
+    {
+        base.OnClose();
+        CheckComplete();
     }
 
     public static new T Show(string name, Transform scaleCenter = null)
