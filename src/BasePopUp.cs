@@ -207,8 +207,8 @@ public class BasePopUp : MonoBehaviour
                 case BasePageManager.AssetType.Sprites:
                     // Sheets are keyed as path + "/" + sprite name. For example, a sheet
                     // "UI/icons" holding "star" is stored as "UI/icons/star". The sheet texture is
-                    // stored under the bare path and marks the sheet as loaded. If the folder has
-                    // no sprites, sprites[0] throws.
+                    // stored under the bare path and marks the sheet as loaded. A folder with no
+                    // sprites is marked with no texture.
                     if (!loadedTexture2D.ContainsKey(asset.path))
                     {
                         Sprite[] sprites = Resources.LoadAll<Sprite>(asset.path);
@@ -216,7 +216,7 @@ public class BasePopUp : MonoBehaviour
                         {
                             loadedSprite[asset.path + "/" + sprites[i].name] = sprites[i];
                         }
-                        loadedTexture2D[asset.path] = sprites[0].texture;
+                        loadedTexture2D[asset.path] = sprites.Length > 0 ? sprites[0].texture : null;
                     }
                     break;
             }

@@ -97,7 +97,7 @@ public class BaseView : MonoBehaviour
                         {
                             loadedSprite[asset.path + "/" + sprites[i].name] = sprites[i];
                         }
-                        loadedTexture2D[asset.path] = sprites[0].texture;
+                        loadedTexture2D[asset.path] = sprites.Length > 0 ? sprites[0].texture : null;
                     }
                     break;
             }

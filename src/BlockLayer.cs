@@ -13,6 +13,15 @@ public class BlockLayer : MonoBehaviour {
     {
         blocks.Add(this);
     }
+
+    /// <summary>
+    /// A layer destroyed with its scene leaves the stack, so Remove takes a live one.
+    /// </summary>
+    private void OnDestroy()
+    {
+        blocks.Remove(this);
+    }
+
     public static void Show(string name = "BlockLayer2")
     {
         Instantiate<BlockLayer>(Resources.Load<BlockLayer>(name));

@@ -245,7 +245,7 @@ public class Loading2 : MonoBehaviour
 
             print("Loading scene ..." + m_ao.progress);
         }
-        else if (!string.IsNullOrEmpty(nextScene) && PluginManager.Instance.isIap)
+        else if (!isAutoLoad && !string.IsNullOrEmpty(nextScene) && PluginManager.Instance.isIap)
         {
             Destroy(gameObject);
         }

@@ -103,7 +103,7 @@ public class Loading3 : MonoBehaviour
 
             print("Loading scene ..." + m_ao.progress);
         }
-        else if (!string.IsNullOrEmpty(nextScene) && PluginManager.Instance.isIap)
+        else if (!isAutoLoad && !string.IsNullOrEmpty(nextScene) && PluginManager.Instance.isIap)
         {
             Destroy(gameObject);
         }

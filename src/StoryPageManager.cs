@@ -73,7 +73,7 @@ public class StoryPageManager : GamePageManager
         btnSkip.gameObject.SetActive(true);
         // Kills any running pulse first, so calling this again does not stack tweens on the
         // button.
-        btnSkip.DOKill();
+        btnSkip.transform.DOKill();
         btnSkip.raycastTarget = false;
         btnSkip.transform.localScale = Vector3.zero;
         btnSkip.transform.DOScale(1f, 0.5f).SetEase(Ease.OutBack).OnComplete(() =>
@@ -85,7 +85,7 @@ public class StoryPageManager : GamePageManager
 
     void HideSkipAndText()
     {
-        btnSkip.DOKill();
+        btnSkip.transform.DOKill();
         btnSkip.transform.localScale = Vector3.zero;
         btnSkip.gameObject.SetActive(false);
         txtTop.gameObject.SetActive(false);

@@ -1,3 +1,4 @@
+using DG.Tweening;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -28,6 +29,7 @@ public class LoadingTests : GameTest
     public void ChapterLoaderTypesTheRuleThenLoadsAndLeaves()
     {
         Game.Reset();
+        PluginManager.Instance.isIap = true;
         PlayerPrefs.SetInt("audio", 0);
         UnlockManager.loadingScenes = "level";
         UnlockManager.currentLv = 4;
@@ -73,6 +75,7 @@ public class LoadingTests : GameTest
     public void GenericLoaderFadesTheSoundOutAndBackIn()
     {
         Game.Reset();
+        PluginManager.Instance.isIap = true;
         UnlockManager.loadingScenes = "MapPage";
         Host.Build<LoadingPageManager>();
         Host.Run(0.6f);
@@ -151,8 +154,12 @@ public class LoadingTests : GameTest
         Assert.True(Host.Click(story.btnSkip.gameObject));
         Host.Step();
         Assert.False(Host.Click(story.btnSkip.gameObject));
-        Host.Run(2f);
+        Host.Run(0.65f);
+        Assert.True(story.btnSkip.transform.localScale == Vector3.zero);
+        Host.Run(1.35f);
 
         Assert.Same(BasePageManager.loadedSprite["Story/page2.png"], story.page.sprite);
+        Host.Run(4f);
+        Assert.Equal(1, story.btnSkip.transform.DOKill());
     }
 }

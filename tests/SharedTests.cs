@@ -21,6 +21,9 @@ public class SharedTests : GameTest
 
     static string Scene => SceneManager.GetActiveScene().name;
 
+    /// <summary>A sprite sheet whose Resources folder holds no sprites.</summary>
+    static BasePageManager.Asset EmptySheet => new BasePageManager.Asset { folder = BasePageManager.AssetPath.Resources, type = BasePageManager.AssetType.Sprites, path = "none" };
+
     [Theory]
     [InlineData(BasePopUp.AnimType.Scale, false)]
     [InlineData(BasePopUp.AnimType.Scale, true)]
@@ -31,7 +34,7 @@ public class SharedTests : GameTest
         Host.RegisterPrefab("Probe", () => Host.Build<ProbePopUp>(p =>
         {
             p.animType = anim;
-            p.preLoadTextures = new[] { Game.Sprite("bg/popbg1.png"), Game.Sprite("bg/missing.png") };
+            p.preLoadTextures = new[] { Game.Sprite("bg/popbg1.png"), Game.Sprite("bg/missing.png"), EmptySheet };
             p.animDisables = new Graphic[] { Game.Child<Image>(p.container, "button") };
             p.container.localPosition = new Vector3(0, 100, 0);
         }).gameObject);
@@ -70,7 +73,7 @@ public class SharedTests : GameTest
     }
 
     [Fact]
-    public void ViewWithNothingToLoadIsPreloadedAtOnce()
+    public void ViewWithNothingToLoadIsPreloadedAtOnceAndWithAnEmptySheetSoon()
     {
         Game.Reset();
         BaseView view = Host.Build<BaseView>();
@@ -79,6 +82,11 @@ public class SharedTests : GameTest
         view.StartPreLoad();
         Assert.Equal(1, preloaded);
         Assert.True(view.isPreloaded);
+
+        BaseView sheet = Host.Build<BaseView>(v => v.preLoadTextures = new[] { EmptySheet });
+        sheet.StartPreLoad();
+        Host.Run(0.2f);
+        Assert.True(sheet.isPreloaded);
     }
 
     [Fact]
@@ -99,6 +107,11 @@ public class SharedTests : GameTest
         BlockLayer.Remove();
         Host.Step();
         Assert.Empty(Host.Find<BlockLayer>());
+
+        BlockLayer.Show();
+        SceneManager.LoadScene("MapPage");
+        Host.Step();
+        Assert.Equal(0, Game.Blocks);
     }
 
     [Fact]
