@@ -404,7 +404,8 @@ public class BasePopUp : MonoBehaviour
             {
                 Texture2D tex = www.textureNonReadable;
                 tex.wrapMode = TextureWrapMode.Clamp;
-                sr.texture = tex;
+                if (sr)
+                    sr.texture = tex;
                 tex.name = url;
                 callBack?.Invoke(tex);
             }

@@ -28,9 +28,11 @@ public class EyeFollowMouse : MonoBehaviour
     {
         if (Input.GetMouseButton(0))
         {
-            // Normalised so the target sits one unit toward the pointer, then clamped into the
-            // box. The Lerp factor is damp * deltaTime, for example 2 * 0.016 = 0.032 per frame.
+            // Flattened and normalised so the target sits one unit toward the pointer, then
+            // clamped into the box. The Lerp factor is damp * deltaTime, for example
+            // 2 * 0.016 = 0.032 per frame.
             Vector3 dir = Camera.main.ScreenToWorldPoint(Input.mousePosition) - transform.position;
+            dir.z = 0;
             dir = dir.normalized;
             Vector3 target = transform.localPosition + dir;
             target.x = Mathf.Clamp(target.x, m_MinX, m_MaxX);

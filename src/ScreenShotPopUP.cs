@@ -64,7 +64,7 @@ public class ScreenShotPopUP : MonoBehaviour
         float distance;
         if (radio1 >= radio2)
         {
-            distance = Screen.width * (radio1 - radio2);
+            distance = Screen.height * (radio1 - radio2);
             m_rect = new Rect(distance, 0, Screen.width - distance, Screen.height);
         }
         else
@@ -100,13 +100,13 @@ public class ScreenShotPopUP : MonoBehaviour
             holder5M.SetActive(true);
         }
 
+        // The PNG bytes are ready before the popup shows, so Download always has them; m_bytes
+        // is static, so they are shared by every instance.
+        m_bytes = texture.EncodeToPNG();
         yield return new WaitForSeconds(0.5f);
         transform.localScale = Vector3.one;
         pic.texture = texture;
         yield return new WaitForSeconds(0.1f);
-        // The PNG bytes exist only after this point, and m_bytes is static, so they are shared by
-        // every instance; OnClickDownload needs them to be set.
-        m_bytes = texture.EncodeToPNG();
     }
 
     public void OnClickClose()

@@ -59,6 +59,8 @@ public class WirePopupController : BasePopUp
     /// </summary>
     public void OnWireHoverHole(int wireIndex)
     {
+        if (lines.Find("line" + wireIndex + "_1") == null)
+            return;
         lines.Find(wireIndex + "_1").gameObject.SetActive(true);
         lines.Find(wireIndex + "_2").gameObject.SetActive(true);
 
@@ -78,8 +80,8 @@ public class WirePopupController : BasePopUp
 
         m_count++;
 
-        // Uses == rather than >=, so a repeated call for the same wire still counts toward the
-        // three.
+        // A wire already joined has no "line" child left and returns above, so each wire counts
+        // once toward the three.
         if (m_count == 3)
         {
             btnClose.gameObject.SetActive(false);
