@@ -125,8 +125,8 @@ public class BasePopUp : MonoBehaviour
         StartPreLoad();
         // These listeners are removed in OnDestroy; subclasses that override OnDestroy must call
         // the base method to keep add and remove balanced.
-        Messenger.AddListener("event_unlock_content", OnUnlockContents);
-        Messenger.AddListener("event_unlock_level", OnUnlockLevels);
+        Messenger.AddListener(GameManager.EVENT_UNLOCK_CONTENT, OnUnlockContents);
+        Messenger.AddListener(GameManager.EVENT_UNLOCK_LEVEL, OnUnlockLevels);
     }
 
      
@@ -519,8 +519,8 @@ public class BasePopUp : MonoBehaviour
         }
         loadedSprite.Clear();
         loadedTexture2D.Clear();
-        Messenger.RemoveListener("event_unlock_content", OnUnlockContents);
-        Messenger.RemoveListener("event_unlock_level", OnUnlockLevels);
+        Messenger.RemoveListener(GameManager.EVENT_UNLOCK_CONTENT, OnUnlockContents);
+        Messenger.RemoveListener(GameManager.EVENT_UNLOCK_LEVEL, OnUnlockLevels);
     }
 
     /// <summary>

@@ -48,7 +48,7 @@ public class ScenLockedController : MonoBehaviour
         lockBtn.GetComponent<Button>().enabled = true;
         // Subscribed last, so an unlock event sent during the intro is missed; Remove
         // unsubscribes.
-        Messenger.AddListener("event_unlock_level", Remove);
+        Messenger.AddListener(GameManager.EVENT_UNLOCK_LEVEL, Remove);
     }
 
     private void ShowVideoAlert()
@@ -91,7 +91,7 @@ public class ScenLockedController : MonoBehaviour
     public void Remove()
     {
         AudioManager.Instance.PlaySoundEffect("UI/KeyUnlock");
-        Messenger.RemoveListener("event_unlock_level", Remove);
+        Messenger.RemoveListener(GameManager.EVENT_UNLOCK_LEVEL, Remove);
         // Disabling here makes OnClickLock ignore taps while the fade-out plays.
         enabled = false;
 
