@@ -22,82 +22,82 @@ public class ScreenShotPopUP : MonoBehaviour
         // Scaled to zero so the popup is not in its own screenshot.
         transform.localScale = Vector3.zero;
         //搜索所有锚点并隐藏
-        var holder1M = GameObject.Find("/Canvas/Left_Anchor");
-        var holder2M = GameObject.Find("/Canvas/Left_Top_Anchor");
-        var holder3M = GameObject.Find("/Canvas/Right_Top_Anchor");
-        var holder41M = GameObject.Find("/Canvas/Middle_Anchor");
-        var holder4M = GameObject.Find("/Canvas/Right_Anchor");
-        var holder5M = GameObject.Find("/Canvas/Right_Anchor2");
+        var leftAnchor = GameObject.Find("/Canvas/Left_Anchor");
+        var leftTopAnchor = GameObject.Find("/Canvas/Left_Top_Anchor");
+        var rightTopAnchor = GameObject.Find("/Canvas/Right_Top_Anchor");
+        var middleAnchor = GameObject.Find("/Canvas/Middle_Anchor");
+        var rightAnchor = GameObject.Find("/Canvas/Right_Anchor");
+        var rightAnchor2 = GameObject.Find("/Canvas/Right_Anchor2");
 
-        if (holder1M)
+        if (leftAnchor)
         {
-            holder1M.SetActive(false);
+            leftAnchor.SetActive(false);
         }
-        if (holder2M)
+        if (leftTopAnchor)
         {
-            holder2M.SetActive(false);
+            leftTopAnchor.SetActive(false);
         }
-        if (holder3M)
+        if (rightTopAnchor)
         {
-            holder3M.SetActive(false);
+            rightTopAnchor.SetActive(false);
         }
-        if (holder41M)
+        if (middleAnchor)
         {
-            holder41M.SetActive(false);
+            middleAnchor.SetActive(false);
         }
-        if (holder4M)
+        if (rightAnchor)
         {
-            holder4M.SetActive(false);
+            rightAnchor.SetActive(false);
         }
-        if (holder5M)
+        if (rightAnchor2)
         {
-            holder5M.SetActive(false);
+            rightAnchor2.SetActive(false);
         }
 
         // ReadPixels needs the frame to have finished rendering, and the hidden anchors must be
         // gone from that frame.
         yield return new WaitForEndOfFrame();
-        float radio1 = (float)Screen.width / Screen.height;
-        // Example: at 1080x1920, radio1 is 0.5625, below radio2 of about 0.679, so about 225
-        // pixels are cut from the bottom of the height.
-        float radio2 = (float)1080 / 1590;
+        float screenRatio = (float)Screen.width / Screen.height;
+        // Example: at 1080x1920, screenRatio is 0.5625, below targetRatio of about 0.679, so about
+        // 225 pixels are cut from the bottom of the height.
+        float targetRatio = 1080f / 1590;
         float distance;
-        if (radio1 >= radio2)
+        if (screenRatio >= targetRatio)
         {
-            distance = Screen.height * (radio1 - radio2);
+            distance = Screen.height * (screenRatio - targetRatio);
             m_rect = new Rect(distance, 0, Screen.width - distance, Screen.height);
         }
         else
         {
-            distance = Screen.height * (radio2 - radio1);
+            distance = Screen.height * (targetRatio - screenRatio);
             m_rect = new Rect(0, distance, Screen.width, Screen.height - distance);
         }
         var texture = Capture();
         // The anchors come back only after the capture has been taken.
         yield return new WaitForEndOfFrame();
-        if (holder1M)
+        if (leftAnchor)
         {
-            holder1M.SetActive(true);
+            leftAnchor.SetActive(true);
         }
-        if (holder2M)
+        if (leftTopAnchor)
         {
-            holder2M.SetActive(true);
+            leftTopAnchor.SetActive(true);
         }
-        if (holder3M)
+        if (rightTopAnchor)
         {
-            holder3M.SetActive(true);
+            rightTopAnchor.SetActive(true);
         }
-        if (holder41M)
+        if (middleAnchor)
         {
-            holder41M.SetActive(true);
+            middleAnchor.SetActive(true);
         }
-        if (holder4M)
+        if (rightAnchor)
         {
-            holder4M.SetActive(true);
+            rightAnchor.SetActive(true);
         }
-        if (holder5M)
+        if (rightAnchor2)
         {
-            holder5M.SetActive(true);
+            rightAnchor2.SetActive(true);
         }
 
         // The PNG bytes are ready before the popup shows, so Download always has them; m_bytes
@@ -130,8 +130,7 @@ public class ScreenShotPopUP : MonoBehaviour
         {
             if (value)
             {
-                var t = "Girl Friends To Breakup";
-                PluginManager.Instance.sharePlugin.SaveImage(t, m_bytes, m_bytes.Length);
+                PluginManager.Instance.sharePlugin.SaveImage("Girl Friends To Breakup", m_bytes, m_bytes.Length);
             }
             else if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
@@ -183,9 +182,9 @@ public class ScreenShotPopUP : MonoBehaviour
     public Texture2D Capture()
     {
         // Sized from m_rect, so m_rect must be set before this call.
-        Texture2D s = new Texture2D((int)m_rect.width, (int)m_rect.height, TextureFormat.RGB24, false);
-        s.ReadPixels(m_rect, 0, 0, false);
-        s.Apply();
-        return s;
+        Texture2D texture = new Texture2D((int)m_rect.width, (int)m_rect.height, TextureFormat.RGB24, false);
+        texture.ReadPixels(m_rect, 0, 0, false);
+        texture.Apply();
+        return texture;
     }
 }
