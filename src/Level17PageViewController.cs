@@ -40,22 +40,22 @@ public class Level17PageViewController : BaseView
     {
         tool.enabled = false;
         tool.SetDragEnable(false);
-        Vector3 differ = tool.drager.orginToTriggerOffset;
-        Transform tempTarget = tool.drager.dragTarget;
+        Vector3 offset = tool.drager.orginToTriggerOffset;
+        Transform target = tool.drager.dragTarget;
         Sequence seq = DOTween.Sequence();
-        seq.Append(tempTarget.DOMove(tool.currentCollider.transform.position + differ + new Vector3(0.25f, 0.4f), 0.2f));
+        seq.Append(target.DOMove(tool.currentCollider.transform.position + offset + new Vector3(0.25f, 0.4f), 0.2f));
         seq.AppendCallback(()=> {
             AudioManager.Instance.PlaySoundEffect("lv5/blusher_use");
         });
-        seq.Append(tempTarget.DOLocalRotate(new Vector3(0, 0, 10), 0.2f));
-        seq.Append(tempTarget.DOLocalRotate(new Vector3(0, 0, -10), 0.2f));
-        seq.Append(tempTarget.DOLocalRotate(new Vector3(0, 0, 10), 0.2f));
-        seq.Append(tempTarget.DOLocalRotate(new Vector3(0, 0, -10), 0.2f));
-        seq.Append(tempTarget.DOLocalRotate(new Vector3(0, 0, 10), 0.2f));
-        seq.Append(tempTarget.DOLocalRotate(new Vector3(0, 0, -10), 0.2f));
+        seq.Append(target.DOLocalRotate(new Vector3(0, 0, 10), 0.2f));
+        seq.Append(target.DOLocalRotate(new Vector3(0, 0, -10), 0.2f));
+        seq.Append(target.DOLocalRotate(new Vector3(0, 0, 10), 0.2f));
+        seq.Append(target.DOLocalRotate(new Vector3(0, 0, -10), 0.2f));
+        seq.Append(target.DOLocalRotate(new Vector3(0, 0, 10), 0.2f));
+        seq.Append(target.DOLocalRotate(new Vector3(0, 0, -10), 0.2f));
         seq.Play();
         tool.HideDraggingTip();
-        tempTarget.GetComponentInChildren<ParticleSystem>().Play();
+        target.GetComponentInChildren<ParticleSystem>().Play();
         SpriteRenderer sr = tool.currentCollider.GetComponent<SpriteRenderer>();
         // The rubbish starts sliding 0.2 s before the sequence ends; with 0.2 + six 0.2 s wobbles
         // that is 1.4 − 0.2 = 1.2 s in.
@@ -68,7 +68,7 @@ public class Level17PageViewController : BaseView
             Level17PageManager.Instance.quanpingsmallParticle.transform.position = rubbishPos;
             Level17PageManager.Instance.quanpingsmallParticle.Play();
             AudioManager.Instance.PlaySoundEffect("UI/shiny");
-            tempTarget.GetComponentInChildren<ParticleSystem>().Stop();
+            target.GetComponentInChildren<ParticleSystem>().Stop();
             Destroy(tool.currentCollider.gameObject);
             tool.enabled = false;
             tool.SetDragEnable(true);
@@ -107,10 +107,10 @@ public class Level17PageViewController : BaseView
         tool.HideDraggingTip();
         tool.SetDragEnable(false);
         tool.enabled = false;
-        Transform tempTarget = tool.drager.dragTarget;
+        Transform target = tool.drager.dragTarget;
         // Once the book reaches its slot, the shelf sprite is shown and the dragged book is hidden
         // in its place.
-        tempTarget.DOMove(tool.currentCollider.transform.position, 0.4f).OnComplete(() => {
+        target.DOMove(tool.currentCollider.transform.position, 0.4f).OnComplete(() => {
             Level17PageManager.Instance.togetherParticle.transform.position = tool.currentCollider.transform.position;
             Level17PageManager.Instance.togetherParticle.Play();
             tool.currentCollider.transform.GetComponent<SpriteRenderer>().enabled = true;

@@ -218,8 +218,8 @@ public class Level19PageUIController : MonoBehaviour {
         UnlockManager.instance.SaveLvCompleteCount();
         // The loading prefab is loaded by name from Resources; the coroutine runs on the loader so
         // it survives this scene being unloaded.
-        GameObject          pre     = Instantiate(Resources.Load<GameObject>("Loading2"));
-        Loading2            loading = pre.GetComponent<Loading2>();
+        GameObject          loader  = Instantiate(Resources.Load<GameObject>("Loading2"));
+        Loading2            loading = loader.GetComponent<Loading2>();
         loading.delay      = 1f;
         loading.isAutoLoad = true;
         loading.nextScene  = "End";

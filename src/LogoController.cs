@@ -4,13 +4,13 @@ using DG.Tweening;
 
 public class LogoController : MonoBehaviour, IPointerClickHandler
 {
-    private float m_sc;
+    private float m_scale;
 
     void Start ()
     {
         // The starting scale is recorded so the squash always returns to it; only the x scale is
         // read.
-        m_sc = transform.localScale.x;
+        m_scale = transform.localScale.x;
     }
 
     public void OnPointerClick(PointerEventData eventData)
@@ -20,9 +20,9 @@ public class LogoController : MonoBehaviour, IPointerClickHandler
         AudioManager.Instance.PlayMusic("Home/breakup");
 
         Sequence sequence = DOTween.Sequence();
-        sequence.Append(transform.DOScale(new Vector3(m_sc + 0.05f, m_sc - 0.05f, 1f), 0.15f));
-        sequence.Append(transform.DOScale(new Vector3(m_sc - 0.05f, m_sc + 0.05f, 1f), 0.2f));
-        sequence.Append(transform.DOScale(new Vector3(m_sc, m_sc, 1f), 0.15f));
+        sequence.Append(transform.DOScale(new Vector3(m_scale + 0.05f, m_scale - 0.05f, 1f), 0.15f));
+        sequence.Append(transform.DOScale(new Vector3(m_scale - 0.05f, m_scale + 0.05f, 1f), 0.2f));
+        sequence.Append(transform.DOScale(new Vector3(m_scale, m_scale, 1f), 0.15f));
         sequence.Play();
         sequence.OnComplete(()=>{enabled = true;});
     }

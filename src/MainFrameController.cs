@@ -431,8 +431,8 @@ public class MainFrameController : BasePopUp
         //加载预设   
         Transform t = Instantiate(Resources.Load<Transform>(name));
         GameObject canvas = GameObject.FindGameObjectWithTag("Canvas");
-        Transform m_parent = canvas.transform.Find("Middle_Anchor");
-        t.SetParent(m_parent);
+        Transform parent = canvas.transform.Find("Middle_Anchor");
+        t.SetParent(parent);
         t.transform.localScale = Vector3.one;
         t.transform.localPosition = Vector3.zero;
         BasePopUp pop = t.GetComponent<BasePopUp>();

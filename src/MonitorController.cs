@@ -261,8 +261,8 @@ public class MonitorController : BasePopUp
         Transform t = Instantiate(Resources.Load<Transform>(name));
         GameObject canvas = GameObject.FindGameObjectWithTag("Canvas");
         // Same as MainFrameController.Show but parented to Middle_Anchor2.
-        Transform m_parent = canvas.transform.Find("Middle_Anchor2");
-        t.SetParent(m_parent);
+        Transform parent = canvas.transform.Find("Middle_Anchor2");
+        t.SetParent(parent);
         t.transform.localScale = Vector3.one;
         t.transform.localPosition = Vector3.zero;
         BasePopUp pop = t.GetComponent<BasePopUp>();

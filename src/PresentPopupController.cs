@@ -74,9 +74,9 @@ public class PresentPopupController : BasePopUp
 
         // Range's upper bound is exclusive for ints, so every entry can be picked; datas must not
         // be empty.
-        var rd = datas[UnityEngine.Random.Range(0, datas.Length)];
+        var data = datas[UnityEngine.Random.Range(0, datas.Length)];
 
-        string url = "rewards/" + rd.img + ".png";
+        string url = "rewards/" + data.img + ".png";
         StartCoroutine(LoadSpriteAndReplace(url, reward, (obj) =>
         {
             reward.SetNativeSize();
@@ -84,7 +84,7 @@ public class PresentPopupController : BasePopUp
         }));
         // The reward is saved right away, without waiting for the sprite to load or the animation
         // to end.
-        UnlockManager.instance.SaveById(rd.id);
+        UnlockManager.instance.SaveById(data.id);
     }
 
     IEnumerator ShowRewardAnim()

@@ -22,7 +22,7 @@ public class ScenLockedController : MonoBehaviour
 
     public Action removed;
 
-    private Vector3 m_LockSc;
+    private Vector3 m_LockScale;
 
     private IEnumerator Start()
     {
@@ -31,7 +31,7 @@ public class ScenLockedController : MonoBehaviour
         // The static Instance is cleared only after the fade-out in Remove finishes.
         Instance = this;
 
-        m_LockSc = lockBtn.localScale;
+        m_LockScale = lockBtn.localScale;
 
         mask.color = new Color(0, 0, 0, 0);
         lockBtn.localScale = Vector3.zero;
@@ -40,9 +40,9 @@ public class ScenLockedController : MonoBehaviour
         lockBtn.GetComponent<Button>().enabled = false;
 
         yield return mask.DOFade(0.7f, .25f).WaitForCompletion();
-        yield return lockBtn.DOScale(m_LockSc, .5f).SetEase(Ease.OutBack).WaitForCompletion();
+        yield return lockBtn.DOScale(m_LockScale, .5f).SetEase(Ease.OutBack).WaitForCompletion();
 
-        m_yoyoTween = lockBtn.transform.DOScale(m_LockSc * 1.1f, 1f).SetLoops(-1, LoopType.Yoyo);
+        m_yoyoTween = lockBtn.transform.DOScale(m_LockScale * 1.1f, 1f).SetLoops(-1, LoopType.Yoyo);
         yield return new WaitForSeconds(.25f);
         ShowVideoAlert();
         lockBtn.GetComponent<Button>().enabled = true;
@@ -53,16 +53,15 @@ public class ScenLockedController : MonoBehaviour
 
     private void ShowVideoAlert()
     {
-        var prefabeName = "MiniIapPopup";
         // The offer popup goes under this overlay's parent, not under the overlay, so destroying
         // the overlay does not destroy it.
-        var g = Instantiate<Transform>(Resources.Load<Transform>(prefabeName));
-        g.SetParent(transform.parent);
-        g.localScale = Vector3.one;
-        g.localPosition = Vector3.zero;
-        var p = g.GetComponent<IapPopUp>();
-        p.shopType = IapPopUp.IapShopType.Full_Level;
-        p.SetVideoUnlockCallback(unlockId, OnUnlock);
+        var popup = Instantiate<Transform>(Resources.Load<Transform>("MiniIapPopup"));
+        popup.SetParent(transform.parent);
+        popup.localScale = Vector3.one;
+        popup.localPosition = Vector3.zero;
+        var iapPopUp = popup.GetComponent<IapPopUp>();
+        iapPopUp.shopType = IapPopUp.IapShopType.Full_Level;
+        iapPopUp.SetVideoUnlockCallback(unlockId, OnUnlock);
     }
 
     private void OnUnlock()
