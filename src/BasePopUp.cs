@@ -354,32 +354,32 @@ public class BasePopUp : MonoBehaviour
         }
         www.Dispose();
     }
-    protected IEnumerator LoadSpriteAndReplace(string url, Image sr, System.Action<Texture2D> callBack = null)
+    protected IEnumerator LoadSpriteAndReplace(string url, Image image, System.Action<Texture2D> callBack = null)
     {
         WWW www = new WWW(ResManager.streamingAssetPath + url);
         yield return www;
         if (www.isDone)
         {
-            if (sr)
+            if (image)
             {
-                if (sr.sprite && !sr.sprite.packed && sr.sprite.texture != null)
+                if (image.sprite && !image.sprite.packed && image.sprite.texture != null)
                 {
-                    DestroyImmediate(sr.sprite.texture, false);
-                    DestroyImmediate(sr.sprite, false);
+                    DestroyImmediate(image.sprite.texture, false);
+                    DestroyImmediate(image.sprite, false);
                 }
                 else
                 {
-                    sr.sprite = null;
+                    image.sprite = null;
                 }
             }
             if (www.error == null || www.error.Length == 0)
             {
                 Texture2D tex = www.textureNonReadable;
                 tex.wrapMode = TextureWrapMode.Clamp;
-                if (sr)
+                if (image)
                 {
-                    sr.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f);
-                    sr.SetNativeSize();
+                    image.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f);
+                    image.SetNativeSize();
                 }
                 tex.name = url;
                 if (callBack != null)
@@ -392,20 +392,20 @@ public class BasePopUp : MonoBehaviour
         }
         www.Dispose();
     }
-    protected IEnumerator LoadSpriteAndReplace(string url, RawImage sr, System.Action<Texture2D> callBack = null)
+    protected IEnumerator LoadSpriteAndReplace(string url, RawImage rawImage, System.Action<Texture2D> callBack = null)
     {
         WWW www = new WWW(ResManager.streamingAssetPath + url);
         yield return www;
         if (www.isDone)
         {
-            if (sr && sr.texture)
-                DestroyImmediate(sr.texture, false);
+            if (rawImage && rawImage.texture)
+                DestroyImmediate(rawImage.texture, false);
             if (www.error == null || www.error.Length == 0)
             {
                 Texture2D tex = www.textureNonReadable;
                 tex.wrapMode = TextureWrapMode.Clamp;
-                if (sr)
-                    sr.texture = tex;
+                if (rawImage)
+                    rawImage.texture = tex;
                 tex.name = url;
                 callBack?.Invoke(tex);
             }
@@ -510,11 +510,11 @@ public class BasePopUp : MonoBehaviour
                 }
             }
         }
-        foreach (var sp in loadedTexture2D.Values)
+        foreach (var tex in loadedTexture2D.Values)
         {
-            if (sp != null)
+            if (tex != null)
             {
-                DestroyImmediate(sp);
+                DestroyImmediate(tex);
             }
         }
         loadedSprite.Clear();

@@ -357,7 +357,7 @@ public class MainFrameController : BasePopUp
     }
 
     //通过网址读取网络图片  
-    private IEnumerator LoadTexture(string url, Image sr, System.Action callBack = null)
+    private IEnumerator LoadTexture(string url, Image image, System.Action callBack = null)
     {
         WWW www = new WWW(url);
 
@@ -369,14 +369,14 @@ public class MainFrameController : BasePopUp
         {
             // The old sprite and texture are destroyed only when they were made at runtime (not
             // packed), so each reload does not leak textures.
-            if (sr.sprite && !sr.sprite.packed && sr.sprite.texture)
+            if (image.sprite && !image.sprite.packed && image.sprite.texture)
             {
-                DestroyImmediate(sr.sprite.texture, false);
-                DestroyImmediate(sr.sprite, false);
+                DestroyImmediate(image.sprite.texture, false);
+                DestroyImmediate(image.sprite, false);
             }
 
             Texture2D tex = www.textureNonReadable;
-            sr.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f, 100);
+            image.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f, 100);
         }
 
         if (callBack != null)

@@ -203,7 +203,7 @@ public class PianoController : BasePopUp
         StartCoroutine(Complete());
     }
 
-    private IEnumerator LoadTexture(string url, Image sr, System.Action callBack = null)
+    private IEnumerator LoadTexture(string url, Image image, System.Action callBack = null)
     {
         WWW www = new WWW(url);
         yield return www;
@@ -212,7 +212,7 @@ public class PianoController : BasePopUp
         {
             Texture2D tex2d = www.textureNonReadable;
 
-            sr.sprite = Sprite.Create(tex2d, new Rect(0, 0, tex2d.width, tex2d.height), Vector2.one * 0.5f, 100f);
+            image.sprite = Sprite.Create(tex2d, new Rect(0, 0, tex2d.width, tex2d.height), Vector2.one * 0.5f, 100f);
         }
         if (callBack != null) callBack();
 

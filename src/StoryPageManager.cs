@@ -224,7 +224,7 @@ public class StoryPageManager : GamePageManager
     /// <summary>
     /// 写在外面的避免重新创建 
     /// </summary>
-    protected IEnumerator LoadSpriteAndReplace(string url, RawImage sr, System.Action<Texture2D> callBack = null)
+    protected IEnumerator LoadSpriteAndReplace(string url, RawImage rawImage, System.Action<Texture2D> callBack = null)
     {
         // Destroys the texture already shown before assigning the new one, so each replaced
         // narration image is freed rather than piling up.
@@ -232,13 +232,13 @@ public class StoryPageManager : GamePageManager
         yield return www;
         if (www.isDone)
         {
-            if (sr && sr.texture)
-                DestroyImmediate(sr.texture, false);
+            if (rawImage && rawImage.texture)
+                DestroyImmediate(rawImage.texture, false);
             if (www.error == null || www.error.Length == 0)
             {
                 Texture2D tex = www.textureNonReadable;
                 tex.wrapMode = TextureWrapMode.Clamp;
-                sr.texture = tex;
+                rawImage.texture = tex;
                 tex.name = url;
                 if (callBack != null)
                     callBack.Invoke(tex);
