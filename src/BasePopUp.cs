@@ -184,8 +184,7 @@ public class BasePopUp : MonoBehaviour
                 case BasePageManager.AssetType.Sprite:
                     if (!loadedSprite.ContainsKey(asset.path))
                     {
-                        ResourceRequest rr;
-                        rr = Resources.LoadAsync<Sprite>(asset.path);
+                        ResourceRequest rr = Resources.LoadAsync<Sprite>(asset.path);
                         yield return rr;
                         if (rr.isDone)
                         {
@@ -265,8 +264,7 @@ public class BasePopUp : MonoBehaviour
                             {
                                 // The sprite covers the whole texture at 100 pixels per unit, with
                                 // the pivot and mesh type from the asset entry.
-                                Sprite sp = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), asset.pivot, 100f, 0, asset.meshType);
-                                loadedSprite[asset.path] = sp;
+                                loadedSprite[asset.path] = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), asset.pivot, 100f, 0, asset.meshType);
                             }
                             break;
                     }
@@ -532,8 +530,8 @@ public class BasePopUp : MonoBehaviour
         Transform popTran = Instantiate<Transform>(Resources.Load<Transform>(name));
         GameObject uiCanvas = GameObject.FindGameObjectWithTag("Canvas");
         popTran.SetParent(uiCanvas.transform);
-        popTran.transform.localScale = Vector3.one;
-        popTran.transform.localPosition = Vector3.zero;
+        popTran.localScale = Vector3.one;
+        popTran.localPosition = Vector3.zero;
         BasePopUp popup = popTran.GetComponent<BasePopUp>();
         if (popup)
         {

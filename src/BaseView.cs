@@ -153,8 +153,7 @@ public class BaseView : MonoBehaviour
                             {
                                 // The sprite covers the whole texture at 100 pixels per unit with
                                 // no extrusion.
-                                Sprite sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), asset.pivot, 100, 0, asset.meshType);
-                                loadedSprite[asset.path] = sprite;
+                                loadedSprite[asset.path] = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), asset.pivot, 100, 0, asset.meshType);
                             }
                             break;
                     }

@@ -69,7 +69,7 @@ public class Level14PageUIController : MonoBehaviour
         handTip.GetComponentInChildren<Image>().color = Color.white;
         handTip.position = startPos;
         // Drawing last keeps the hand above the other UI siblings.
-        handTip.transform.SetAsLastSibling();
+        handTip.SetAsLastSibling();
         m_HandTipQue = DOTween.Sequence();
         m_HandTipQue.Append(handTip.GetComponentInChildren<Image>().DOFade(1, 0.2f));
         m_HandTipQue.Append(handTip.DOMove(endPos, during).SetEase(Ease.OutSine));
@@ -242,8 +242,7 @@ public class Level14PageUIController : MonoBehaviour
         AudioManager.Instance.PlayMusic("Level7/6");
         yield return new WaitForSeconds(2f);
         // The level saved here is fixed at 2 rather than computed from this level.
-        int nextLv = 2;
-        UnlockManager.currentLv = nextLv;
+        UnlockManager.currentLv = 2;
         UnlockManager.instance.SaveCurrentlv();
 
         // The loading scene reads loadingScenes to choose its next scene, so this must be set

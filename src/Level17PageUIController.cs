@@ -119,10 +119,10 @@ public class Level17PageUIController : MonoBehaviour {
         Middle_Anchor.DOScale(Vector3.one * 1.8f, 1f).OnComplete(() => {
             // A locked first book stays undraggable and only has its second lock cleared; an
             // unlocked one becomes draggable right away.
-            var lockImg = book1.transform.Find("lockImg");
+            var lockImg = book1.Find("lockImg");
             if (lockImg)
             {
-                book1.transform.GetComponent<CollisionTriggerTool>().doubleLock = false;
+                book1.GetComponent<CollisionTriggerTool>().doubleLock = false;
             }
             else
             {
@@ -243,8 +243,7 @@ public class Level17PageUIController : MonoBehaviour {
         Level17PageManager.Instance.levelfinishParticle.Play();
         yield return new WaitForSeconds(2.5f);
         // The map level saved on exit is always 5, whatever level this is.
-        int nextLv = 5;
-        UnlockManager.currentLv = nextLv;
+        UnlockManager.currentLv = 5;
         UnlockManager.instance.SaveCurrentlv();
         UnlockManager.loadingScenes = "MapPage";
         SceneManager.LoadScene("LoadingPage");

@@ -55,7 +55,7 @@ public class Level19PageUIController : MonoBehaviour {
         handTip.gameObject.SetActive(true);
         handTip.GetComponentInChildren<Image>().color = Color.white;
         handTip.position = startPos;
-        handTip.transform.SetAsLastSibling();
+        handTip.SetAsLastSibling();
         m_HandTipQue = DOTween.Sequence();
         // The fade to 1 follows the colour reset to white, so each loop starts visible and ends at
         // alpha 0 after the move.
@@ -212,8 +212,7 @@ public class Level19PageUIController : MonoBehaviour {
         // The two-second wait lets the sound and particles play before the loading screen covers
         // the scene.
         yield return new WaitForSeconds(2f);
-        var nextLv = 1;
-        UnlockManager.currentLv = nextLv;
+        UnlockManager.currentLv = 1;
         UnlockManager.instance.SaveCurrentlv();
         UnlockManager.instance.SaveLvCompleteCount();
         // The loading prefab is loaded by name from Resources; the coroutine runs on the loader so

@@ -235,7 +235,7 @@ public class MainFrameController : BasePopUp
                 {
                     // After closing, the cover moves under the outside node, and screws 1-4 plus
                     // the first screwdriver appear for the second pass.
-                    tool.transform.SetParent(outside.transform);
+                    tool.transform.SetParent(outside);
                     for (int i = 1; i < 5; i++)
                     {
                         container.Find("screw" + i).gameObject.SetActive(true);
@@ -277,7 +277,7 @@ public class MainFrameController : BasePopUp
         coverCollider2.gameObject.SetActive(true);
         handTip.gameObject.SetActive(true);
         handTip.localPosition = new Vector3(0, -210);
-        handTip.DOLocalMove(coverCollider2.transform.localPosition, 1f).SetLoops(-1);
+        handTip.DOLocalMove(coverCollider2.localPosition, 1f).SetLoops(-1);
     }
 
     // 开关DVD开合降按钮
@@ -433,8 +433,8 @@ public class MainFrameController : BasePopUp
         GameObject canvas = GameObject.FindGameObjectWithTag("Canvas");
         Transform parent = canvas.transform.Find("Middle_Anchor");
         t.SetParent(parent);
-        t.transform.localScale = Vector3.one;
-        t.transform.localPosition = Vector3.zero;
+        t.localScale = Vector3.one;
+        t.localPosition = Vector3.zero;
         BasePopUp pop = t.GetComponent<BasePopUp>();
         if (pop)
         {

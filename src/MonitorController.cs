@@ -263,8 +263,8 @@ public class MonitorController : BasePopUp
         // Same as MainFrameController.Show but parented to Middle_Anchor2.
         Transform parent = canvas.transform.Find("Middle_Anchor2");
         t.SetParent(parent);
-        t.transform.localScale = Vector3.one;
-        t.transform.localPosition = Vector3.zero;
+        t.localScale = Vector3.one;
+        t.localPosition = Vector3.zero;
         BasePopUp pop = t.GetComponent<BasePopUp>();
         if (pop)
         {

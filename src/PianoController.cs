@@ -289,8 +289,8 @@ public class PianoController : BasePopUp
         Transform middleAnchor = rootCanvasobj.transform.Find("Middle_Anchor");
         res.SetParent(middleAnchor);
 
-        res.transform.localScale = Vector3.one;
-        res.transform.localPosition = Vector3.zero;
+        res.localScale = Vector3.one;
+        res.localPosition = Vector3.zero;
 
         BasePopUp ctrl = res.GetComponent<BasePopUp>();
         if (ctrl)

@@ -102,7 +102,7 @@ public class PresentPopupController : BasePopUp
         box2.DOFade(0, .3f);
         box3.DOFade(0, .3f);
 
-        paticle.transform.position = (reward.transform.position);
+        paticle.transform.position = reward.transform.position;
         paticle.Play();
 
         reward.transform.DOScale(1.5f, .75f).SetLoops(-1, LoopType.Yoyo);

@@ -42,7 +42,7 @@ public class ScenLockedController : MonoBehaviour
         yield return mask.DOFade(0.7f, .25f).WaitForCompletion();
         yield return lockBtn.DOScale(m_LockScale, .5f).SetEase(Ease.OutBack).WaitForCompletion();
 
-        m_yoyoTween = lockBtn.transform.DOScale(m_LockScale * 1.1f, 1f).SetLoops(-1, LoopType.Yoyo);
+        m_yoyoTween = lockBtn.DOScale(m_LockScale * 1.1f, 1f).SetLoops(-1, LoopType.Yoyo);
         yield return new WaitForSeconds(.25f);
         ShowVideoAlert();
         lockBtn.GetComponent<Button>().enabled = true;

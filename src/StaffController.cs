@@ -104,7 +104,7 @@ public class StaffController : BasePopUp
                 part.Find("Image").gameObject.SetActive(true);
             }
 
-            Level17PageManager.Instance.togetherParticle.transform.position = dest.transform.position;
+            Level17PageManager.Instance.togetherParticle.transform.position = dest.position;
             Level17PageManager.Instance.togetherParticle.Play();
             AudioManager.Instance.PlaySoundEffect("UI/shiny");
 
@@ -193,8 +193,8 @@ public class StaffController : BasePopUp
         Transform middleAnchor = rootCanvasobj.transform.Find("Middle_Anchor");
         res.SetParent(middleAnchor);
 
-        res.transform.localScale = Vector3.one;
-        res.transform.localPosition = Vector3.zero;
+        res.localScale = Vector3.one;
+        res.localPosition = Vector3.zero;
 
         BasePopUp ctrl = res.GetComponent<BasePopUp>();
         if (ctrl)

@@ -156,8 +156,8 @@ public class WirePopupController : BasePopUp
         t.SetParent(parent);
 
         // Reset after SetParent so the popup keeps prefab scale and sits centred on the anchor.
-        t.transform.localScale = Vector3.one;
-        t.transform.localPosition = Vector3.zero;
+        t.localScale = Vector3.one;
+        t.localPosition = Vector3.zero;
 
         var popUp = t.GetComponent<BasePopUp>();
         if (popUp)
