@@ -8,10 +8,10 @@ public class ProgressBar : MonoBehaviour
     public RectTransform lights;
     public RectTransform probar;
 
-    private const float Light_POS = 270f;
+    private const float LIGHT_POS = 270f;
     private const float BAR_POS = 335f;
-    private const float MIN_Pro = 30f;
-    private const float MAX_pro = 367f;
+    private const float MIN_PRO = 30f;
+    private const float MAX_PRO = 367f;
 
 
 
@@ -25,28 +25,27 @@ public class ProgressBar : MonoBehaviour
         }
         set
         {
-            m_Progress = value;
-            m_Progress = Mathf.Clamp01(m_Progress);
+            m_Progress = Mathf.Clamp01(value);
 
             // The shine sweep restarts only once the last one has reached its right end, so
             // repeated updates do not restart it halfway.
-            if (lights.anchoredPosition.x >= Light_POS - 1f)
+            if (lights.anchoredPosition.x >= LIGHT_POS - 1f)
             {
                 lights.DOKill();
-                lights.anchoredPosition = new Vector2(-Light_POS, lights.anchoredPosition.y);
-                lights.DOAnchorPosX(Light_POS + 0f, 0.5f).SetDelay(1f);
+                lights.anchoredPosition = new Vector2(-LIGHT_POS, lights.anchoredPosition.y);
+                lights.DOAnchorPosX(LIGHT_POS, 0.5f).SetDelay(1f);
             }
 
             bar.DOKill();
             bar.DOAnchorPosX(BAR_POS * m_Progress, 0.15f);
             // Example: 0.5 gives 183.5 + 15 = 198.5, which is above 183.5, so 15 is removed to
-            // give 183.5. Small values keep the +15 and are held at MIN_Pro, so an empty bar still
+            // give 183.5. Small values keep the +15 and are held at MIN_PRO, so an empty bar still
             // shows 30 wide.
-            float p = MAX_pro * m_Progress + 15;
-            if (p > 183.5f)
-                p -= 15;
-            Vector2 s = new Vector2(Mathf.Clamp(p, MIN_Pro, MAX_pro), probar.sizeDelta.y);
-            probar.DOSizeDelta(s, 0.15f);
+            float width = MAX_PRO * m_Progress + 15;
+            if (width > 183.5f)
+                width -= 15;
+            Vector2 size = new Vector2(Mathf.Clamp(width, MIN_PRO, MAX_PRO), probar.sizeDelta.y);
+            probar.DOSizeDelta(size, 0.15f);
         }
     }
 }
