@@ -40,7 +40,7 @@ public class Level17PageViewController : BaseView
     {
         tool.enabled = false;
         tool.SetDragEnable(false);
-        Vector3 offset = tool.drager.orginToTriggerOffset;
+        Vector3 offset = tool.drager.originToTriggerOffset;
         Transform target = tool.drager.dragTarget;
         Sequence seq = DOTween.Sequence();
         seq.Append(target.DOMove(tool.currentCollider.transform.position + offset + new Vector3(0.25f, 0.4f), 0.2f));

@@ -23,19 +23,19 @@ public class StoryBoardPopup : BasePopUp
     /// </summary>
     protected override IEnumerator Start()
     {
-        var asset = new List<BasePageManager.Asset>(preLoadTextures);
+        var assets = new List<BasePageManager.Asset>(preLoadTextures);
 
         var item = new BasePageManager.Asset();
         item.path = bgUrl;
         item.type = BasePageManager.AssetType.Texture2D;
-        asset.Add(item);
+        assets.Add(item);
 
         item = new BasePageManager.Asset();
         item.path = txtInfoUrl;
         item.type = BasePageManager.AssetType.Texture2D;
-        asset.Add(item);
+        assets.Add(item);
 
-        preLoadTextures = asset.ToArray();
+        preLoadTextures = assets.ToArray();
 
         return base.Start();
     }
@@ -61,18 +61,18 @@ public class StoryBoardPopup : BasePopUp
         Invoke("Close", soundTime);
     }
 
-    public static StoryBoardPopup ShowStoyBoard(
-                        string bgurl,
+    public static StoryBoardPopup ShowStoryBoard(
+                        string bgUrl,
                         string txtInfoUrl,
-                        string sounds,
+                        string sound,
                         float soundTime)
     {
         // The fields are set after Show returns, so Show must not run Start in the same call or
         // the urls would still be empty.
         var pop = Show<StoryBoardPopup>("StoryBoardPopup");
-        pop.bgUrl = bgurl;
+        pop.bgUrl = bgUrl;
         pop.txtInfoUrl = txtInfoUrl;
-        pop.sound = sounds;
+        pop.sound = sound;
         pop.soundTime = soundTime;
         return pop;
     }

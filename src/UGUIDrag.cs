@@ -33,7 +33,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         }
     }
 
-    public Vector3 orginToTriggerOffset
+    public Vector3 originToTriggerOffset
     {
         get
         {

@@ -180,7 +180,7 @@ public class SharedTests : GameTest
     {
         Game.Reset();
         Host.RegisterPrefab("StoryBoardPopup", () => Host.Build<StoryBoardPopup>().gameObject);
-        StoryBoardPopup board = StoryBoardPopup.ShowStoyBoard("bg/missing.png", "Story/text1.png", "Story/story1", 3f);
+        StoryBoardPopup board = StoryBoardPopup.ShowStoryBoard("bg/missing.png", "Story/text1.png", "Story/story1", 3f);
         Host.Run(2.5f);
 
         Assert.Null(board.bg.texture);
