@@ -222,20 +222,20 @@ public class BasePopUp : MonoBehaviour
             m_loadIndex++;
         }
         else{
-            bool check = true;
+            bool needsLoad = true;
             // Skips the download when the asset is already cached under its path. Any other type
             // always loads.
             if(asset.type == BasePageManager.AssetType.Texture2D)
             {
                 if (loadedTexture2D.ContainsKey(asset.path))
-                    check = false;
+                    needsLoad = false;
             }
             else if (asset.type == BasePageManager.AssetType.Sprite)
             {
                 if (loadedSprite.ContainsKey(asset.path))
-                    check = false;
+                    needsLoad = false;
             }
-            if (check)
+            if (needsLoad)
             {
                 string path = ResManager.streamingAssetPath + asset.path;
                 WWW www = new WWW(path);

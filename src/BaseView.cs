@@ -109,23 +109,23 @@ public class BaseView : MonoBehaviour
 
             // Only Texture2D and Sprite entries are checked for an earlier copy. Other types
             // always download.
-            bool check = true;
+            bool needsLoad = true;
             if (asset.type == BasePageManager.AssetType.Texture2D)
             {
                 if (loadedTexture2D.ContainsKey(asset.path))
                 {
-                    check = false;
+                    needsLoad = false;
                 }
             }
             else if (asset.type == BasePageManager.AssetType.Sprite)
             {
                 if (loadedSprite.ContainsKey(asset.path))
                 {
-                    check = false;
+                    needsLoad = false;
                 }
             }
 
-            if(check)
+            if(needsLoad)
             {
                 WWW www = new WWW(ResManager.streamingAssetPath + asset.path);
                 yield return www;

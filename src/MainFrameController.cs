@@ -206,24 +206,24 @@ public class MainFrameController : BasePopUp
         tool.transform.DOMove(dest.position, 0.5f);
         AudioManager.Instance.PlaySoundEffect("UI/Click");
         Vector3 scale;
-        Vector3 rota;
+        Vector3 rotation;
         // The first pull opens the cover, shrinking it to half size with a spark effect. Later
         // pulls restore full scale and rotate it 720 degrees back.
         if (m_coverCount == 0)
         {
             scale = Vector3.one * 0.5f;
-            rota = new Vector3(70, 0, 810);
+            rotation = new Vector3(70, 0, 810);
             spark.Play();
         }
         else
         {
             scale = Vector3.one;
-            rota = new Vector3(0, 0, 720);
+            rotation = new Vector3(0, 0, 720);
         }
         // Scale and rotation both wait 1 s, so the handle first reaches the drop point over 0.5 s.
         tool.transform.DOScale(scale, 1.5f).SetDelay(1f).SetEase(Ease.InBack);
 
-        tool.transform.DOLocalRotate(rota, 1.5f, RotateMode.FastBeyond360).SetEase(Ease.InOutQuart).SetDelay(1f).OnComplete(() =>
+        tool.transform.DOLocalRotate(rotation, 1.5f, RotateMode.FastBeyond360).SetEase(Ease.InOutQuart).SetDelay(1f).OnComplete(() =>
             {
                 if (m_coverCount == 0)
                 {
