@@ -70,17 +70,17 @@ public class MapUIController : MonoBehaviour
         // "audio" is 1 for sound on and 0 for muted, so the toggle is on when muted.
         int mute = PlayerPrefs.GetInt("audio", 1);
 
-        btnSound.GetComponent<Toggle>().isOn = (mute == 0);
+        btnSound.isOn = (mute == 0);
         // The listener is added after isOn is set so the initial state does not trigger a click
         // sound or save.
-        btnSound.GetComponent<Toggle>().onValueChanged.AddListener(OnAudioChange);
+        btnSound.onValueChanged.AddListener(OnAudioChange);
     }
 
     void OnAudioChange(bool flag)
     {
 
         AudioManager.Instance.PlaySoundEffect("UI/button_common");
-        btnSound.GetComponent<Toggle>().isOn = flag;
+        btnSound.isOn = flag;
         PlayerPrefs.SetInt("audio", flag ? 0 : 1);
         AudioListener.volume = flag ? 0 : 1;
         PlayerPrefs.Save();
