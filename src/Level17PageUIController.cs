@@ -53,9 +53,9 @@ public class Level17PageUIController : MonoBehaviour {
     public void UnlockContents() {
         if (pianoController) {
             var toolBtns = pianoController.content.GetComponentsInChildren<ToolIconButton>(true);
-            foreach (var tbtn in toolBtns) {
-                if (tbtn.iapShopType == IapPopUp.IapShopType.Full_Decora) {
-                    tbtn.Unlock(true);
+            foreach (var button in toolBtns) {
+                if (button.iapShopType == IapPopUp.IapShopType.Full_Decora) {
+                    button.Unlock(true);
                 }
 
             }
@@ -63,9 +63,9 @@ public class Level17PageUIController : MonoBehaviour {
 
         if (violinController) {
             var toolBtns = violinController.content.GetComponentsInChildren<ToolIconButton>(true);
-            foreach (var tbtn in toolBtns) {
-                if (tbtn.iapShopType == IapPopUp.IapShopType.Full_Decora) {
-                    tbtn.Unlock(true);
+            foreach (var button in toolBtns) {
+                if (button.iapShopType == IapPopUp.IapShopType.Full_Decora) {
+                    button.Unlock(true);
                 }
 
             }
